@@ -24,7 +24,7 @@ namespace KNmBasirServer
         public static ServiceHost Abrir(int pPuerto)
         {
             ServiceHost lHost = new ServiceHost(typeof(KNmBasirServer));
-            lHost.AddServiceEndpoint(typeof(IKNmBasirWCF), new NetTcpBinding(SecurityMode.None),
+            lHost.AddServiceEndpoint(typeof(IKNmBasirWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + pPuerto + "/IKNmBasirWCF");
             lHost.Open();
             return lHost;
