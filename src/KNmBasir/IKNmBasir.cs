@@ -7,7 +7,7 @@ namespace KNmBasirBD
     [Guid("368B827A-17F2-420F-939B-E31B08561329")]
     public interface IKNmBasir
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

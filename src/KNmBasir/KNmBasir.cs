@@ -16,8 +16,8 @@ namespace KNmBasirBD
         object g_data_in = null;
         object g_data_out = null;
         string g_Txterror = null;
-        string g_valueA;
-        string g_valueB;
+        string g_Servidor;
+        string g_Puerto;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmBasir()
@@ -26,17 +26,17 @@ namespace KNmBasirBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
             
-            com = (new ServiceWrapper<ServiceReference.IKNmBasirWCF>(valueA, valueB)).Channel;
+            com = (new ServiceWrapper<ServiceReference.IKNmBasirWCF>(pStServidor, pStPuerto)).Channel;
 
         }
         #region IAppServer Members
