@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
@@ -45,7 +44,7 @@ namespace KNmBasirBD
         {
             try
             {
-                object loRetval = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object loRetval = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 if(loRetval == null)
                     return DBNull.Value;
@@ -58,7 +57,7 @@ namespace KNmBasirBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object loRetval = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object loRetval = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (loRetval == null)
                     return DBNull.Value;
                 return loRetval;
@@ -66,7 +65,7 @@ namespace KNmBasirBD
             catch (TimeoutException e)
             {
                 InicializaServer();
-                object loRetval = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object loRetval = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (loRetval == null)
                     return DBNull.Value;
                 return loRetval;
@@ -310,9 +309,9 @@ namespace KNmBasirBD
             try
             {
                 object[] lData_salida;
-                int lretval = com.Generic( parametros, out lData_salida);
+                int lRetval = com.Generic( parametros, out lData_salida);
                 pDataOUT = lData_salida;
-                return lretval;
+                return lRetval;
             }
             catch (FaultException pFault)
             {
